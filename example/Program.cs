@@ -18,11 +18,11 @@ namespace Example
 		{
 			int gameCards = CardManager.AllCardsCopy.Count;
 			LoadPlugins(AppContext.BaseDirectory);
+			// The side-deck properties, as the companion side-deck plugin reads them.
+			string[] keys = new[] { "CSDIsSideDeck", "CSDSideDeckType", "CSDNumCards" }.Concat(Enumerable.Range(1, 7).Select(x => "CSDCard" + x)).ToArray();
 			foreach (CardInfo card in CardManager.AllCardsCopy.Skip(gameCards))
 			{
 				string abilities = string.Join(", ", card.Abilities.Select(x => AbilitiesUtil.GetInfo(x)?.rulebookName ?? x.ToString()));
-				// The side-deck properties that the card sets, as the companion side-deck plugin reads them.
-				string[] keys = new[] { "CSDIsSideDeck", "CSDSideDeckType", "CSDNumCards" }.Concat(Enumerable.Range(1, 7).Select(x => "CSDCard" + x)).ToArray();
 				string sideDeck = string.Join(" ", keys.Where(x => card.GetExtendedProperty(x) != null).Select(x => $"{x}={card.GetExtendedProperty(x)}"));
 				Console.WriteLine($"{card.name} \"{card.displayedName}\" {card.Attack}/{card.Health} [{abilities}] {sideDeck}");
 			}

@@ -189,8 +189,9 @@ namespace StarterSideDecks.Tests
 			Assert.True(ability.RespondsToDrawn());
 			Run(ability.OnDrawn());
 			Assert.Equal(Guid + "_MantisEgg", egg.Info.name);
-			Assert.True(ability.RespondsToOtherCardResolve(Play("MantisGod")));
-			Run(ability.OnOtherCardResolve(Play("MantisGod")));
+			PlayableCard mantisGod = Play("MantisGod");
+			Assert.True(ability.RespondsToOtherCardResolve(mantisGod));
+			Run(ability.OnOtherCardResolve(mantisGod));
 			Assert.Equal(Guid + "_MantisGodEgg", egg.Info.name);
 			Assert.Equal(mod.abilities, egg.Info.Mods.Single().abilities);
 
