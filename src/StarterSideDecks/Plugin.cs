@@ -521,7 +521,7 @@ namespace StarterSideDecks
 			{
 				// Any resolving card whose name is MantisGod makes this egg become the Awakened
 				// Egg.
-				return otherCard.name == "MantisGod";
+				return otherCard.Info.name == "MantisGod";
 			}
 
 			/// <summary>
