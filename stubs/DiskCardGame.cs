@@ -199,7 +199,6 @@ namespace DiskCardGame
 		public void SetInfo(CardInfo info)
 		{
 			Info = info;
-			base.name = info.name;
 		}
 
 		public void RemoveTemporaryMod(CardModificationInfo mod, bool updateDisplay = true)

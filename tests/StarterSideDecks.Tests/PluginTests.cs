@@ -190,8 +190,6 @@ namespace StarterSideDecks.Tests
 			Run(ability.OnDrawn());
 			Assert.Equal(Guid + "_MantisEgg", egg.Info.name);
 			PlayableCard mantisGod = Play("MantisGod");
-			// The card's game object bears another name than the card it holds.
-			mantisGod.gameObject.name = "PlayableCard";
 			Assert.True(ability.RespondsToOtherCardResolve(mantisGod));
 			Run(ability.OnOtherCardResolve(mantisGod));
 			Assert.Equal(Guid + "_MantisGodEgg", egg.Info.name);
