@@ -85,9 +85,9 @@ namespace StarterSideDecks
 			
 			// The companion side-deck mod reads these values as strings. SetCount means the side
 			// deck consists of CSDNumCards copies of this card, which is four goats here.
-			card1.SetExtendedProperty("CSDIsSideDeck", (object)"true");
-			card1.SetExtendedProperty("CSDSideDeckType", (object)"SetCount");
-			card1.SetExtendedProperty("CSDNumCards", (object)"4");
+			card1.SetExtendedProperty("CSDIsSideDeck", "true");
+			card1.SetExtendedProperty("CSDSideDeckType", "SetCount");
+			card1.SetExtendedProperty("CSDNumCards", "4");
 			
 			//Ant Larva
 			CardInfo card2 = CardManager.New(PluginGuid, "AntLarva", "Ant Larva", 0, 1)
@@ -99,11 +99,11 @@ namespace StarterSideDecks
 			card2.SetPortrait("portrait_AntLarva.png");
 			card2.SetPixelPortrait("pixelportrait_AntLarva.png");
 			
-			card2.SetExtendedProperty("CSDIsSideDeck", (object)"true");
-			card2.SetExtendedProperty("CSDSideDeckType", (object)"SetCount");
+			card2.SetExtendedProperty("CSDIsSideDeck", "true");
+			card2.SetExtendedProperty("CSDSideDeckType", "SetCount");
 			// This sets eight larva copies for the side deck. The SetCount entries fix the deck
 			// sizes at 4, 8, 12, 9 and 5 for the goat, larva, minnow, fly and nest.
-			card2.SetExtendedProperty("CSDNumCards", (object)"8");
+			card2.SetExtendedProperty("CSDNumCards", "8");
 			
 			//Awakened Egg
 			CardInfo card3 = CardManager.New(PluginGuid, "MantisGodEgg", "Awakened Egg", 0, 1)
@@ -118,7 +118,7 @@ namespace StarterSideDecks
 			
 			// HatchIntoCard holds the name of the card this egg becomes. Hatch reads it on upkeep
 			// or on death.
-			card3.SetExtendedProperty("HatchIntoCard", (object)"MantisGod");
+			card3.SetExtendedProperty("HatchIntoCard", "MantisGod");
 			
 			//Unidentified Egg (Mantis)
 			CardInfo card4 = CardManager.New(PluginGuid, "MantisEgg", "Unidentified Egg", 0, 1)
@@ -132,7 +132,7 @@ namespace StarterSideDecks
 			
 			// The mantis and ring worm eggs share a display name and portraits, so they look
 			// identical until they hatch.
-			card4.SetExtendedProperty("HatchIntoCard", (object)"Mantis");
+			card4.SetExtendedProperty("HatchIntoCard", "Mantis");
 			
 			//Unidentified Egg (Ring Worm)
 			CardInfo card5 = CardManager.New(PluginGuid, "RingWormEgg", "Unidentified Egg", 0, 1)
@@ -143,22 +143,22 @@ namespace StarterSideDecks
 			card5.SetPortrait("portrait_UnidentifiedEgg.png");
 			card5.SetPixelPortrait("pixelportrait_UnidentifiedEgg.png");
 			
-			card5.SetExtendedProperty("HatchIntoCard", (object)"RingWorm");
-			card5.SetExtendedProperty("CSDIsSideDeck", (object)"true");
+			card5.SetExtendedProperty("HatchIntoCard", "RingWorm");
+			card5.SetExtendedProperty("CSDIsSideDeck", "true");
 			// An Advanced side deck lists its cards explicitly in CSDCard1 up to
 			// CSDCard{CSDNumCards}. With a count of 7, that gives four ring worm eggs and three
 			// mantis eggs.
-			card5.SetExtendedProperty("CSDSideDeckType", (object)"Advanced");
-			card5.SetExtendedProperty("CSDNumCards", (object)"7");
+			card5.SetExtendedProperty("CSDSideDeckType", "Advanced");
+			card5.SetExtendedProperty("CSDNumCards", "7");
 			// Each entry uses the full registered name: the plugin GUID, an underscore, then the
 			// card name.
-			card5.SetExtendedProperty("CSDCard1", (object)(PluginGuid + "_RingWormEgg"));
-			card5.SetExtendedProperty("CSDCard2", (object)(PluginGuid + "_RingWormEgg"));
-			card5.SetExtendedProperty("CSDCard3", (object)(PluginGuid + "_RingWormEgg"));
-			card5.SetExtendedProperty("CSDCard4", (object)(PluginGuid + "_RingWormEgg"));
-			card5.SetExtendedProperty("CSDCard5", (object)(PluginGuid + "_MantisEgg"));
-			card5.SetExtendedProperty("CSDCard6", (object)(PluginGuid + "_MantisEgg"));
-			card5.SetExtendedProperty("CSDCard7", (object)(PluginGuid + "_MantisEgg"));
+			card5.SetExtendedProperty("CSDCard1", PluginGuid + "_RingWormEgg");
+			card5.SetExtendedProperty("CSDCard2", PluginGuid + "_RingWormEgg");
+			card5.SetExtendedProperty("CSDCard3", PluginGuid + "_RingWormEgg");
+			card5.SetExtendedProperty("CSDCard4", PluginGuid + "_RingWormEgg");
+			card5.SetExtendedProperty("CSDCard5", PluginGuid + "_MantisEgg");
+			card5.SetExtendedProperty("CSDCard6", PluginGuid + "_MantisEgg");
+			card5.SetExtendedProperty("CSDCard7", PluginGuid + "_MantisEgg");
 			
 			//Minnow
 			CardInfo card6 = CardManager.New(PluginGuid, "Minnow", "Minnow", 0, 1)
@@ -167,9 +167,9 @@ namespace StarterSideDecks
 			card6.SetPortrait("portrait_Minnow.png");
 			card6.SetPixelPortrait("pixelportrait_Minnow.png");
 			
-			card6.SetExtendedProperty("CSDIsSideDeck", (object)"true");
-			card6.SetExtendedProperty("CSDSideDeckType", (object)"SetCount");
-			card6.SetExtendedProperty("CSDNumCards", (object)"12");
+			card6.SetExtendedProperty("CSDIsSideDeck", "true");
+			card6.SetExtendedProperty("CSDSideDeckType", "SetCount");
+			card6.SetExtendedProperty("CSDNumCards", "12");
 			
 			//Fruit Fly
 			CardInfo card7 = CardManager.New(PluginGuid, "FruitFly", "Fruit Fly", 0, 1)
@@ -179,9 +179,9 @@ namespace StarterSideDecks
 			card7.SetPortrait("portrait_FruitFly.png");
 			card7.SetPixelPortrait("pixelportrait_FruitFly.png");
 			
-			card7.SetExtendedProperty("CSDIsSideDeck", (object)"true");
-			card7.SetExtendedProperty("CSDSideDeckType", (object)"SetCount");
-			card7.SetExtendedProperty("CSDNumCards", (object)"9");
+			card7.SetExtendedProperty("CSDIsSideDeck", "true");
+			card7.SetExtendedProperty("CSDSideDeckType", "SetCount");
+			card7.SetExtendedProperty("CSDNumCards", "9");
 			
 			//Magpie's Nest
 			CardInfo card8 = CardManager.New(PluginGuid, "MagpiesNest", "Magpie's Nest", 0, 2)
@@ -191,9 +191,9 @@ namespace StarterSideDecks
 			card8.SetPortrait("portrait_MagpiesNest.png");
 			card8.SetPixelPortrait("pixelportrait_MagpiesNest.png");
 			
-			card8.SetExtendedProperty("CSDIsSideDeck", (object)"true");
-			card8.SetExtendedProperty("CSDSideDeckType", (object)"SetCount");
-			card8.SetExtendedProperty("CSDNumCards", (object)"5");
+			card8.SetExtendedProperty("CSDIsSideDeck", "true");
+			card8.SetExtendedProperty("CSDSideDeckType", "SetCount");
+			card8.SetExtendedProperty("CSDNumCards", "5");
 		}
 		
 		public class StrugglingSacrificeAbility : AbilityBehaviour
@@ -264,7 +264,7 @@ namespace StarterSideDecks
 					if (evolveOptions.Count > 0)
 					{
 						// The upper bound is exclusive, so the index always falls inside the list.
-						evolveCardName = (evolveOptions[UnityEngine.Random.Range(0, evolveOptions.Count)]).name;
+						evolveCardName = evolveOptions[UnityEngine.Random.Range(0, evolveOptions.Count)].name;
 					}
 					else
 					{
