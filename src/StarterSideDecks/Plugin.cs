@@ -538,7 +538,7 @@ namespace StarterSideDecks
 				// Card names created here follow the pattern of the plugin GUID, an underscore,
 				// then the name given to CardManager.New. This string must match the
 				// "MantisGodEgg" registration.
-				CardInfo evolution = CardLoader.GetCardByName("galrafen.inscryption.StarterSideDecks_MantisGodEgg");
+				CardInfo evolution = CardLoader.GetCardByName(PluginGuid + "_MantisGodEgg");
 				List<CardModificationInfo> permanentMods = base.Card.Info.Mods.FindAll((CardModificationInfo x) => !x.nonCopyable);
 				foreach (CardModificationInfo cardModificationInfo in permanentMods)
 				{
@@ -561,7 +561,7 @@ namespace StarterSideDecks
 				{
 					if (Singleton<BoardManager>.Instance.PlayerSlotsCopy[0].Card.Info.name == "MantisGod")
 					{
-						CardInfo evolution = CardLoader.GetCardByName("galrafen.inscryption.StarterSideDecks_MantisGodEgg");
+						CardInfo evolution = CardLoader.GetCardByName(PluginGuid + "_MantisGodEgg");
 						List<CardModificationInfo> permanentMods = base.Card.Info.Mods.FindAll((CardModificationInfo x) => !x.nonCopyable);
 						foreach (CardModificationInfo cardModificationInfo in permanentMods)
 						{
@@ -578,7 +578,7 @@ namespace StarterSideDecks
 				{
 					if (Singleton<BoardManager>.Instance.PlayerSlotsCopy[1].Card.Info.name == "MantisGod")
 					{
-						CardInfo evolution = CardLoader.GetCardByName("galrafen.inscryption.StarterSideDecks_MantisGodEgg");
+						CardInfo evolution = CardLoader.GetCardByName(PluginGuid + "_MantisGodEgg");
 						List<CardModificationInfo> permanentMods = base.Card.Info.Mods.FindAll((CardModificationInfo x) => !x.nonCopyable);
 						foreach (CardModificationInfo cardModificationInfo in permanentMods)
 						{
@@ -595,7 +595,7 @@ namespace StarterSideDecks
 				{
 					if (Singleton<BoardManager>.Instance.PlayerSlotsCopy[2].Card.Info.name == "MantisGod")
 					{
-						CardInfo evolution = CardLoader.GetCardByName("galrafen.inscryption.StarterSideDecks_MantisGodEgg");
+						CardInfo evolution = CardLoader.GetCardByName(PluginGuid + "_MantisGodEgg");
 						List<CardModificationInfo> permanentMods = base.Card.Info.Mods.FindAll((CardModificationInfo x) => !x.nonCopyable);
 						foreach (CardModificationInfo cardModificationInfo in permanentMods)
 						{
@@ -612,7 +612,7 @@ namespace StarterSideDecks
 				{
 					if (Singleton<BoardManager>.Instance.PlayerSlotsCopy[3].Card.Info.name == "MantisGod")
 					{
-						CardInfo evolution = CardLoader.GetCardByName("galrafen.inscryption.StarterSideDecks_MantisGodEgg");
+						CardInfo evolution = CardLoader.GetCardByName(PluginGuid + "_MantisGodEgg");
 						List<CardModificationInfo> permanentMods = base.Card.Info.Mods.FindAll((CardModificationInfo x) => !x.nonCopyable);
 						foreach (CardModificationInfo cardModificationInfo in permanentMods)
 						{
